@@ -189,7 +189,7 @@ public class MessengerTests : IDisposable
         var alicePort = await CreateAccount(client, "alice");
         var bobPort = await CreateAccount(client, "bob");
         await Post(client, "/Contacts/Add/2", "RemoteEP", $"127.0.0.1:{alicePort}");
-        await Until(async () => (await Contact(client, 0)).GetProperty("Id").GetInt32() == 1);
+        await Until(async () => (await Contact(client, 1)).GetProperty("Id").GetInt32() == 1);
         await Get(client, "/XHR/SendMessage?contactId=1&localUserId=1&message=hi");
         Stop();
 

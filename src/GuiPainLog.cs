@@ -7,18 +7,23 @@ public class GuiPainLog
 
     public void Add(string message)
     {
-        lock (_messages) _messages.Add(new GuiPainLogMessage(DateTime.UtcNow, message));
-        Recent();
+        lock (_messages)
+        {
+            ForgetOld();
+            _messages.Add(new GuiPainLogMessage(DateTime.UtcNow, message));
+        }
     }
 
     public List<GuiPainLogMessage> Recent()
     {
         lock (_messages)
         {
-            _messages.RemoveAll(m => m.TimeUTC < DateTime.UtcNow.AddMinutes(-1));
+            ForgetOld();
             return _messages.ToList();
         }
     }
+
+    void ForgetOld() => _messages.RemoveAll(m => m.TimeUTC < DateTime.UtcNow.AddMinutes(-1));
 }
 
 public record GuiPainLogMessage(DateTime TimeUTC, string Message);

@@ -42,9 +42,11 @@ public class MessengerTests : IDisposable
     {
         var response = await Post(client, "/LocalUsers/Create", "UserAliasID", alias);
         Assert.Equal("/", response.Headers.Location?.ToString());
-        var id = (await Accounts(client)).EnumerateArray().Last().GetProperty("Id").GetInt32();
-        return int.Parse(Regex.Match(await client.GetStringAsync($"/LocalUsers/Details/{id}"), @"UDP port: (\d+)").Groups[1].Value);
+        return await UdpPort(client, (await Accounts(client)).EnumerateArray().Last().GetProperty("Id").GetInt32());
     }
+
+    static async Task<int> UdpPort(HttpClient client, int accountId) =>
+        int.Parse(Regex.Match(await client.GetStringAsync($"/LocalUsers/Details/{accountId}"), @"UDP port: (\d+)").Groups[1].Value);
 
     static Task<JsonElement> Accounts(HttpClient client) => Get(client, "/XHR/LocalUsersAndContacts");
 
@@ -199,7 +201,7 @@ public class MessengerTests : IDisposable
             try { blocker = new UdpClient(new IPEndPoint(IPAddress.Any, bobPort)); }
             catch (SocketException) when (i < 50) { await Task.Delay(100); }
         client = Start();
-        Assert.Equal(alicePort, int.Parse(Regex.Match(await client.GetStringAsync("/LocalUsers/Details/1"), @"UDP port: (\d+)").Groups[1].Value));
+        Assert.Equal(alicePort, await UdpPort(client, 1));
         Assert.Contains("connecting to P2P network", await client.GetStringAsync("/LocalUsers/Details/2"));
         Assert.Contains("bob: can not bind UDP port", (await Get(client, "/XHR/RecentGuiPainLogMessages")).ToString());
         Assert.Contains("not connected", (await Get(client, "/XHR/SendMessage?contactId=1&localUserId=2&message=x")).GetProperty("errorDescription").GetString());
@@ -207,7 +209,7 @@ public class MessengerTests : IDisposable
 
         blocker.Dispose();
         await Until(async () => (await Accounts(client))[1].GetProperty("IsConnected").GetBoolean());
-        Assert.Contains($"UDP port: {bobPort}", await client.GetStringAsync("/LocalUsers/Details/2"));
+        Assert.Equal(bobPort, await UdpPort(client, 2));
         Assert.Equal("alice", (await Contact(client, 1)).GetProperty("UserAliasID").GetString());
     }
 }
